@@ -77,6 +77,11 @@ namespace BepInEx_Valheim_Full_Updater
             true,
             "Enable (true) or disable (false) the entire plugin.");
 
+        private static readonly ConfigEntry<string> downloadUrl = configFile.Bind("General",
+            "download_url",
+            "https://valheim.thunderstore.io/package/download/LANMEZA/BepInEx_Valheim_Full/1.0.2/",
+            "The URL that the BepInEx Valheim Full package is downloaded from.");
+
         private static readonly ConfigEntry<bool> skipUpdatePause = configFile.Bind("Pause",
             "dont_pause",
             false,
@@ -288,7 +293,7 @@ namespace BepInEx_Valheim_Full_Updater
 
             string tempfile = Path.Combine(Path.GetTempPath(), "LANMEZA-BepInEx_Valheim_Full-1.0.2.zip");
             Logger.LogInfo("Downloading LANMEZA-BepInEx_Valheim_Full-1.0.2.zip...");
-            Download("https://valheim.thunderstore.io/package/download/LANMEZA/BepInEx_Valheim_Full/1.0.2/", tempfile);
+            Download(downloadUrl.Value, tempfile);
 
             Logger.LogInfo("Extracting LANMEZA-BepInEx_Valheim_Full-1.0.2.zip...");
             string tempDir = Path.Combine(Path.GetTempPath(), "BepInEx_Valheim_Full");

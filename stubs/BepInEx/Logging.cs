@@ -1,0 +1,45 @@
+// Stand-in for BepInEx 5's logging (BepInEx.Logging): each line goes to the console with its level and source.
+using System;
+
+namespace BepInEx.Logging
+{
+    public class ManualLogSource
+    {
+        public ManualLogSource(string sourceName)
+        {
+            SourceName = sourceName;
+        }
+
+        public string SourceName { get; }
+
+        public void LogFatal(object data)
+        {
+            Log("Fatal", data);
+        }
+
+        public void LogError(object data)
+        {
+            Log("Error", data);
+        }
+
+        public void LogWarning(object data)
+        {
+            Log("Warning", data);
+        }
+
+        public void LogInfo(object data)
+        {
+            Log("Info", data);
+        }
+
+        public void LogDebug(object data)
+        {
+            Log("Debug", data);
+        }
+
+        private void Log(string level, object data)
+        {
+            Console.WriteLine($"[{level,-7}:{SourceName,10}] {data}");
+        }
+    }
+}
