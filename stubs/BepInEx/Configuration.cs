@@ -15,15 +15,15 @@ namespace BepInEx.Configuration
             Value = value;
         }
 
-        public T Value { get; set; }
+        public T Value { get; }
     }
 
     public class ConfigFile
     {
         private readonly string configFilePath;
         private readonly Dictionary<string, string> valuesRead = new Dictionary<string, string>();
-        private readonly List<(string Section, string Key, string Description, Func<object> Value)> entries =
-            new List<(string, string, string, Func<object>)>();
+        private readonly List<(string Section, string Key, string Description, object Value)> entries =
+            new List<(string, string, string, object)>();
 
         public ConfigFile(string configPath, bool saveOnInit)
         {
@@ -51,10 +51,9 @@ namespace BepInEx.Configuration
             var value = valuesRead.TryGetValue(section + "/" + key, out var text)
                 ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture)
                 : defaultValue;
-            var entry = new ConfigEntry<T>(value);
-            entries.Add((section, key, description, () => entry.Value));
+            entries.Add((section, key, description, value));
             Save();
-            return entry;
+            return new ConfigEntry<T>(value);
         }
 
         private void Save()
@@ -69,9 +68,9 @@ namespace BepInEx.Configuration
                     foreach (var entry in section)
                     {
                         writer.WriteLine($"## {entry.Description}");
-                        var value = entry.Value();
-                        writer.WriteLine($"{entry.Key} = " +
-                            (value is bool flag ? (flag ? "true" : "false") : Convert.ToString(value, CultureInfo.InvariantCulture)));
+                        writer.WriteLine($"{entry.Key} = " + (entry.Value is bool flag
+                            ? (flag ? "true" : "false")
+                            : Convert.ToString(entry.Value, CultureInfo.InvariantCulture)));
                         writer.WriteLine();
                     }
                 }
