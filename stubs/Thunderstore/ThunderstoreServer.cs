@@ -44,7 +44,7 @@ namespace Thunderstore
                     {
                         context = listener.GetContext();
                     }
-                    catch (Exception) when (!listener.IsListening)
+                    catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException)
                     {
                         return;
                     }
