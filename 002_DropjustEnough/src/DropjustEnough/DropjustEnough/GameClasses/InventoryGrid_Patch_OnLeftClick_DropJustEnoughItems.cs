@@ -10,10 +10,10 @@ namespace DropJustEnough.GameClasses
         static bool Prefix(ref InventoryGrid __instance, ref Inventory ___m_inventory, UIInputHandler clickHandler)
         {
             Vector2i buttonPos = __instance.GetButtonPos(clickHandler.gameObject);
-            ItemDrop.ItemData itemAt = ___m_inventory.GetItemAt(buttonPos.x, buttonPos.y);
+            ItemDrop.ItemData clickedItem = ___m_inventory.GetItemAt(buttonPos.x, buttonPos.y);
             if (Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt))
             {
-                return !DropJustEnoughItems(___m_inventory, itemAt);
+                return !DropJustEnoughItems(___m_inventory, clickedItem);
             }
             return true;
         }
